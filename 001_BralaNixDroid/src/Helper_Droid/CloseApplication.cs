@@ -1,0 +1,11 @@
+namespace BralaNix.Droid.Helper_Droid
+{
+    public class CloseApplication : BralaNix.Helper.ICloseApplication
+    {
+        public void CloseApp()
+        {
+            // Ends the app's own process at once, so no activity lifecycle callbacks run.
+            Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using BralaNix.Helper;
+
+namespace BralaNix.Droid.Helper_Droid
+{
+    public class WebViewService_Droid : IWebViewService
+    {
+        public string Get()
+        {
+            // This is the base URL of the APK's assets folder; relative page paths are appended to
+            // it.
+            return "file:///android_asset/";
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BralaNix.Views.LogIn
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DetailsRestorePasswordPage : ContentPage
+    {
+        private bool IsTap;
+
+        /// <summary>
+        /// Shown after a password reset email is sent; it has no navigation bar.
+        /// </summary>
+        public DetailsRestorePasswordPage()
+        {
+            InitializeComponent();
+        }
+
+        private void Button_Clicked(object sender, EventArgs e)
+        {
+            if (IsTap)
+                return;
+
+            IsTap = true;
+
+            // Continue drops every pushed page and returns to the navigation root.
+            Navigation.PopToRootAsync();
+
+            IsTap = false;
+        }
+    }
+}
