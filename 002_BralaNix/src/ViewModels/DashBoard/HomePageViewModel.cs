@@ -5,17 +5,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BralaNix.Helper;
-using BralaNix.Loyalty;
 using BralaNix.Models.CarsWashed;
 using BralaNix.Models.DashBoard;
-using BralaNix.Models.Locations;
 using BralaNix.Models.RestResponse;
 using BralaNix.Services;
 using BralaNix.ViewModels;
-using BralaNix.Views.Alert;
-using BralaNix.Views.DetailPage;
 using BralaNix.Views.PopUp;
-using BralaNix.Views.Profile;
 using Xamarin.Forms;
 
 namespace BralaNix.ViewModels.DashBoard

@@ -5,7 +5,7 @@ using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
 using BralaNix.Services;
 using BralaNix.ViewModels.ChangePassword;
-using BralaNix.ViewModels.Login;
+using BralaNix.ViewModels.LogIn;
 using BralaNix.Views.PacePage;
 using Xamarin.Essentials;
 using Xamarin.Forms;

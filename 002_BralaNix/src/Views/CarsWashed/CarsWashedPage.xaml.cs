@@ -1,5 +1,5 @@
 using System;
-using BralaNix.Helpers;
+using BralaNix.Helper;
 using BralaNix.ViewModels.CarsWashed;
 using BralaNix.Views.PopUp;
 using Rg.Plugins.Popup.Services;

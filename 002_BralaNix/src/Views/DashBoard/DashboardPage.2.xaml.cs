@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Microsoft.AppCenter.Crashes;
 using Acr.UserDialogs;
-using BralaNix.Model;
+using BralaNix.Models;
 using System.Net.Http;
 using Newtonsoft.Json;
 

@@ -3,105 +3,18 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using BralaNix.Models;
-using BralaNix.WebServices;
 using Xamarin.Essentials;
-using BralaNix.Strings;
-using BralaNix.Helpers;
-using BralaNix.Views.CommonPages;
+using BralaNix.Helper;
 using System.Net.NetworkInformation;
 
-using BralaNix.Views.Login;
+using BralaNix.Views.LogIn;
 using Rg.Plugins.Popup.Extensions;
-using BralaNix.Utility;
 using Acr.UserDialogs;
 
 namespace BralaNix.Views.DashBoard
 {
 	public partial class DashboardPage : ContentPage
 	{
-        #region Constructor
-
-        public DashboardPage()
-        {
-            InitializeComponent();
-            // The model must exist before Binding() assigns it as the context.
-            dashboardBindingModel = new DashboardBindingModel();
-            presenter = new DashboardPresenter();
-            Users = new ObservableCollection<OSDashBoardModel>();
-
-            Binding();
-        }
-
-        #endregion
-
-        #region Private properties
-
-        readonly DashboardPresenter presenter;
-        #endregion
-
-        #region Public properties
-
-        public DashboardBindingModel dashboardBindingModel { get; set; }
-        public ObservableCollection<OSDashBoardModel> Users
-        {
-            get;
-            set;
-        }
-        #endregion
-        
-        void Binding()
-        {
-            // The page's binding context is the binding model, not the page itself, so bindings in
-            // XAML resolve against DashboardBindingModel. Users is not reached through this
-            // context.
-            BindingContext = dashboardBindingModel;
-        }
-
-        protected override void OnAppearing()
-        {
-            // Loading runs on every appearance, so returning to the page reloads the notes and
-            // sales figures; with no network nothing is requested and only the "no data" state is
-            // set.
-            if (NetworkInterface.GetIsNetworkAvailable())
-            {
-                try
-                {
-                    UserDialogs.Instance.ShowLoading(Constants.Loading, MaskType.Black);
-
-                    presenter.GetGoodRecievedNotes(GoodRecievedNoteApiType.List);
-
-                presenter.GetSalesData(SalesApiType.IDashboard);
-                    UserDialogs.Instance.HideLoading();
-            }
-            catch (Exception ex)
-                {
-                    // IsNoData is only set on failure or when offline; nothing here clears it when
-                    // a later load succeeds.
-                    dashboardBindingModel.IsNoData = Constants.NoDataAvailable;
-                    // The loading mask is hidden before the alert so it does not stay over the
-                    // error dialog.
-                    UserDialogs.Instance.HideLoading();
-                    UserDialogs.Instance.Alert(ex.Message, Constants.SomeThingWentWrongTitle);
-            }
-            
-            }
-            else
-            {
-                dashboardBindingModel.IsNoData = Constants.NoDataAvailable;
-
-            }
-        }
-
-        public void ItemSelected(object sender, ItemTappedEventArgs e)
-        {
-            // A tap on a row with a null item is ignored.
-            if ((OSDashBoardModel)e.Item == null)
-                return;
-
-            // Manually deselect 
-            ((ListView)sender).SelectedItem = null;
-        }
-
         #region Sales template
 
         DataTemplate CreateSalesDataTemplate()

@@ -23,6 +23,8 @@ namespace BralaNix.Views.DashBoard
         public DashboardPage()
         {
             InitializeComponent();
+            lstSales.ItemTemplate = CreateSalesDataTemplate();
+            lstCars.ItemTemplate = new DataTemplate(() => new am().LoadDataTemplate());
 
             BindingContext = vm = new DashboardViewModel();
 

@@ -1,8 +1,7 @@
 using System;
-using BralaNix.Models.Location;
 using BralaNix.Services;
-using BralaNix.ViewModels.Dashboard;
-using BralaNix.ViewModels.Login;
+using BralaNix.ViewModels.DashBoard;
+using BralaNix.ViewModels.LogIn;
 using BralaNix.ViewModels.PacePage;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
