@@ -114,6 +114,13 @@ namespace BralaNix.ViewModels.DashBoard
             }
             else if (parameter == 4)
             {
+                if (dashBoardModel != null)
+                    await _navigationService.NavigateAsync("LaborPage", dashBoardModel.labor, true);
+                else
+                {
+                    var _unableDataTopPopup = new UserDialogsPopUpPage("Notification_Icon", "Unable to find data, please reload again.", "OK");
+                    await PopupNavigation.Instance.PushAsync(_unableDataTopPopup, true);
+                }
             }
             else if (parameter == 5)
             {
