@@ -12,7 +12,7 @@ namespace BralaNix.Droid
     /// NoHistory drops this screen from the back stack, so Back from the main screen never returns
     /// to the splash.
     /// </summary>
-    [Activity(Label = "BralaNix", MainLauncher = false, NoHistory = true, Icon = "@drawable/icon", Theme = "@style/splashscreen", ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Label = "BralaNix", MainLauncher = true, NoHistory = true, Icon = "@drawable/icon", Theme = "@style/splashscreen", ScreenOrientation = ScreenOrientation.Portrait)]
     public class SplashScreen : Activity
     {
         protected override void OnCreate(Bundle savedInstanceState)

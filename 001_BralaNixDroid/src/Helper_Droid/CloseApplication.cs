@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.Dependency(typeof(BralaNix.Droid.Helper_Droid.CloseApplication))]
+
 namespace BralaNix.Droid.Helper_Droid
 {
     public class CloseApplication : BralaNix.Helper.ICloseApplication

@@ -1,4 +1,7 @@
 using BralaNix.Helper;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(BralaNix.Droid.Helper_Droid.WebViewService_Droid))]
 
 namespace BralaNix.Droid.Helper_Droid
 {
