@@ -574,9 +574,31 @@ namespace Android.Device
                     return page?.Text == null ? "(web page: nothing loaded)" : string.Join("\n", page.Text);
                 case TextCell cell:
                     return string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail;
+                case Microcharts.Forms.ChartView chart:
+                    // Nothing is drawn: the chart shows as its entries' labels and value labels.
+                    return chart.Chart == null ? null : "(chart: " + string.Join("; ", chart.Chart.Entries.Select(e => e.Label + " " + e.ValueLabel)) + ")";
+                case Frame frame when frame.IsSet(VisualElement.BackgroundColorProperty) && frame.BackgroundColor != Color.White && frame.BackgroundColor != Color.Transparent && InRow(frame):
+                    // A row's coloured frame (e.g. a status badge) shows its colour; a white card shows none.
+                    return $"(frame {ColorName(frame.BackgroundColor)})";
                 default:
                     return null;
             }
+        }
+
+        static bool InRow(Element element)
+        {
+            for (var e = element.Parent; e != null; e = e.Parent)
+            {
+                if (e is ViewCell || e is ItemsView)
+                    return true;
+            }
+            return false;
+        }
+
+        static string ColorName(Color color)
+        {
+            var named = typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => f.FieldType == typeof(Color) && f.Name != nameof(Color.Default) && color.Equals(f.GetValue(null)));
+            return named?.Name ?? color.ToHex();
         }
 
         static string Field(string name, string text, string placeholder, bool password)

@@ -127,9 +127,9 @@ namespace BralaNix.Models.DashBoard
         {
             get
             {
-                // The difference is shown with a "$" prefix and two decimals, for example 5
-                // becomes "$5.00" and -3 becomes "$-3.00".
-                return "$" + carcountDiff.ToString("N2");
+                // The difference is shown with two decimals, for example 5 becomes "5.00" and -3
+                // becomes "-3.00".
+                return carcountDiff.ToString("N2");
             }
         }
 

@@ -38,7 +38,7 @@ namespace BralaNix.ViewModels.DashBoard
         /// This is sent to the server unchanged as dateRangeType. Changing it only takes effect on
         /// the next GetLocationSummaryData call.
         /// </summary>
-        private  string _dateRange = "LastWeek";
+        private  string _dateRange = App.selectedFilter.Replace(" ", "");
         private string _TotalCarCount = "$0.0";
         private string _TotalCarCountPer = "0.0%";
         private string _TotalCarCountDiff = "$0.0";
@@ -610,7 +610,7 @@ namespace BralaNix.ViewModels.DashBoard
                                 TotalCarCountPer = Math.Round(totalCarCountPer / _SalesCarsList.locationCars.Count, 2).ToString() + "%";
 
                                 var totalCarCountDiff = CarsList.ToList().Sum(s => Convert.ToDouble(s.carcountDiff));
-                                TotalCarCountDiff = "$" + totalCarCountDiff.ToString("N2");
+                                TotalCarCountDiff = totalCarCountDiff.ToString("N2");
                             }
 
                             // The colours and arrows are bound to the UI, so they are applied on

@@ -340,6 +340,7 @@ namespace BralaNix.ViewModels.Labor
                                 _CarouselList.Add(new LabourData
                                 {
                                     title = item.title,
+                                    value = item.value,
                                     toPace = item.toPace,
                                     percentage = Convert.ToDouble(_perCentage),
                                     AnimatedProgress = Convert.ToString(roundedValue)
