@@ -1,6 +1,7 @@
-// The phone, as the tests and the command line use it: each Start is a fresh app process (a
-// load context of its own holding the head, the app, the stand-ins and Forms), driven as a person
-// drives a phone: taps, typing, dates, Back, dialog answers and the network.
+// Stand-in for the phone (no Android device can be had here), as the tests and the command line use
+// it: each Start is a fresh app process (a load context of its own holding the head, the app, the
+// stand-ins and Forms), driven as a person drives a phone: taps, typing, dates, Back, dialog
+// answers and the network.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,7 +1,7 @@
-// The phone's inside. Each start loads it, with the head, the app, the stand-ins and Forms, into a
-// load context of its own (see Phone), so every start is a fresh app process. It runs the app on
-// the Android stand-in's main thread, makes pages appear, creates the exported renderers, and
-// shows the screen as text and takes taps and typing as a person gives them.
+// Stand-in for the phone: its inside. Each start loads it, with the head, the app, the stand-ins
+// and Forms, into a load context of its own (see Phone), so every start is a fresh app process. It
+// runs the app on the Android stand-in's main thread, makes pages appear, creates the exported
+// renderers, and shows the screen as text and takes taps and typing as a person gives them.
 using System;
 using System.Collections;
 using System.Collections.Generic;

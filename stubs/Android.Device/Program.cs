@@ -1,6 +1,6 @@
-// The phone on the command line: starts the app and prints its screen; each input line is a
-// touch (tap, type, date, back, yes, no, offline, online) and the screen is printed after it;
-// quit ends. BRALANIX_API sets App.BaseAddress, BRALANIX_DATA the app's data folder.
+// Stand-in for the phone, on the command line: starts the app and prints its screen; each input
+// line is a touch (tap, type, date, back, yes, no, offline, online) and the screen is printed after
+// it; quit ends. BRALANIX_API sets App.BaseAddress, BRALANIX_DATA the app's data folder.
 using System;
 using System.IO;
 
