@@ -134,14 +134,9 @@ namespace Android.Device
                     return Tap(Required(rest.Trim('"'), "tap <x:Name or shown text>"));
                 case "type":
                 {
-                    // The field is its x:Name, its placeholder in quotes, or the longest start of
-                    // the line that names a field shown; the rest is the text.
+                    // The field is the longest start of the line that is the x:Name or placeholder
+                    // of a field shown; the rest is the text.
                     Required(rest, "type <x:Name> <text>");
-                    if (rest.StartsWith("\"", StringComparison.Ordinal) && rest.IndexOf('"', 1) > 0)
-                    {
-                        int close = rest.IndexOf('"', 1);
-                        return Type(rest.Substring(1, close - 1), rest.Substring(close + 1).TrimStart());
-                    }
                     for (int split = rest.Length; split > 0; split = rest.LastIndexOf(' ', split - 1))
                     {
                         if ((bool)Call("IsField", rest.Substring(0, split)))
@@ -172,12 +167,6 @@ namespace Android.Device
                 default:
                     throw new ArgumentException("Commands: tap <x:Name or text>, type <x:Name> <text>, date <x:Name> <yyyy-MM-dd>, back, yes, no, offline, online, screen, quit");
             }
-        }
-
-        /// <summary>Writes Application.Properties into a data folder as the app keeps them (e.g. AccessToken for a saved session).</summary>
-        public static void SaveProperties(string dataFolder, IDictionary<string, object> properties)
-        {
-            PropertiesFile.Write(dataFolder, properties);
         }
 
         /// <summary>Reads the Application.Properties the app has saved in a data folder.</summary>

@@ -260,19 +260,12 @@ namespace Android.Device
             }
         }
 
-        /// <summary>The pages on screen, from the main (or top modal) page down to the page shown.</summary>
+        /// <summary>The pages on screen, from the main page down to the page shown.</summary>
         static List<Page> PageChain(Xamarin.Forms.Application app)
         {
-            var modals = app.MainPage.Navigation.ModalStack;
-            var page = modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage;
             var chain = new List<Page>();
-            while (page != null)
-            {
+            for (var page = app.MainPage; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
                 chain.Add(page);
-                page = page is IPageContainer<Page> container ? container.CurrentPage
-                    : page is FlyoutPage flyout ? flyout.Detail
-                    : null;
-            }
             return chain;
         }
 
@@ -380,7 +373,7 @@ namespace Android.Device
             switch (element)
             {
                 case ListView list:
-                    return Header(list).Concat(RowsOf(list)).Concat(Footer(list));
+                    return RowsOf(list);
                 case ItemsView items:
                     return RowsOf(items);
                 case ViewCell cell:
@@ -392,18 +385,6 @@ namespace Android.Device
                 default:
                     return ((IElementController)element).LogicalChildren.Where(e => e is VisualElement).ToList();
             }
-        }
-
-        static IEnumerable<Element> Header(ListView list)
-        {
-            var header = ((IListViewController)list).HeaderElement;
-            return header == null ? Enumerable.Empty<Element>() : new[] { header };
-        }
-
-        static IEnumerable<Element> Footer(ListView list)
-        {
-            var footer = ((IListViewController)list).FooterElement;
-            return footer == null ? Enumerable.Empty<Element>() : new[] { footer };
         }
 
         /// <summary>The rows of a list: a ListView's cells, or the views made from an items view's template.</summary>
@@ -439,10 +420,7 @@ namespace Android.Device
 
         static View Row(ItemsView owner, object item)
         {
-            var template = owner.ItemTemplate;
-            if (template is DataTemplateSelector selector)
-                template = selector.SelectTemplate(item, owner);
-            var content = template?.CreateContent();
+            var content = owner.ItemTemplate?.CreateContent();
             var view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item?.ToString() };
             view.BindingContext = item;
             view.Parent = owner;
@@ -553,27 +531,17 @@ namespace Android.Device
                     return image.Source == null ? null : $"(image {SourceOf(image.Source)})";
                 case Entry entry:
                     return $"entry {Field(name, entry.Text, entry.Placeholder, entry.IsPassword)}" + (entry.IsEnabled ? "" : " (disabled)");
-                case Editor editor:
-                    return $"editor {Field(name, editor.Text, editor.Placeholder, false)}";
-                case SearchBar search:
-                    return $"search {Field(name, search.Text, search.Placeholder, false)}";
                 case CheckBox check:
                     return (check.IsChecked ? "[x]" : "[ ]") + (name == null ? "" : " " + name) + (check.IsEnabled ? "" : " (disabled)");
                 case Switch toggle:
                     return $"switch{(name == null ? "" : " " + name)}: {(toggle.IsToggled ? "on" : "off")}";
                 case DatePicker date:
                     return $"date{(name == null ? "" : " " + name)}: {date.Date:yyyy-MM-dd}";
-                case TimePicker time:
-                    return $"time{(name == null ? "" : " " + name)}: {time.Time:hh\\:mm}";
-                case Picker picker:
-                    return $"picker{(name == null ? "" : " " + name)}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "(" + picker.Title + ")")}";
                 case ActivityIndicator spinner:
                     return spinner.IsRunning ? "(busy)" : null;
                 case WebView web:
                     webPages.TryGetValue(web, out var page);
                     return page?.Text == null ? "(web page: nothing loaded)" : string.Join("\n", page.Text);
-                case TextCell cell:
-                    return string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail;
                 case Microcharts.Forms.ChartView chart:
                     // Nothing is drawn: the chart shows as its entries' labels and value labels.
                     return chart.Chart == null ? null : "(chart: " + string.Join("; ", chart.Chart.Entries.Select(e => e.Label + " " + e.ValueLabel)) + ")";
@@ -623,10 +591,6 @@ namespace Android.Device
             {
                 case FileImageSource file:
                     return file.File;
-                case UriImageSource uri:
-                    return uri.Uri?.ToString();
-                case FontImageSource font:
-                    return font.Glyph;
                 default:
                     return source?.GetType().Name;
             }
@@ -634,7 +598,7 @@ namespace Android.Device
 
         static string Placeholder(InputView input)
         {
-            return (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;
+            return (input as Entry)?.Placeholder;
         }
 
         static string NameOf(Element element)
@@ -700,9 +664,6 @@ namespace Android.Device
                     break;
                 case InputView input:
                     yield return Placeholder(input);
-                    break;
-                case TextCell cell:
-                    yield return cell.Text;
                     break;
             }
         }

@@ -381,8 +381,6 @@ namespace Android.Content.Res
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics
         {
             Density = 2f,
-            DensityDpi = 320,
-            ScaledDensity = 2f,
             WidthPixels = 720,
             HeightPixels = 1280
         };
@@ -414,8 +412,6 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; }
-        public int DensityDpi { get; set; }
-        public float ScaledDensity { get; set; }
         public int WidthPixels { get; set; }
         public int HeightPixels { get; set; }
     }
@@ -423,11 +419,7 @@ namespace Android.Util
     public enum ComplexUnitType
     {
         Px = 0,
-        Dip = 1,
-        Sp = 2,
-        Pt = 3,
-        In = 4,
-        Mm = 5
+        Dip = 1
     }
 
     public static class TypedValue
@@ -435,21 +427,7 @@ namespace Android.Util
         /// <summary>Converts a value in the given unit to pixels for the screen's metrics.</summary>
         public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
         {
-            switch (unit)
-            {
-                case ComplexUnitType.Dip:
-                    return value * metrics.Density;
-                case ComplexUnitType.Sp:
-                    return value * metrics.ScaledDensity;
-                case ComplexUnitType.Pt:
-                    return value * metrics.DensityDpi / 72f;
-                case ComplexUnitType.In:
-                    return value * metrics.DensityDpi;
-                case ComplexUnitType.Mm:
-                    return value * metrics.DensityDpi / 25.4f;
-                default:
-                    return value;
-            }
+            return unit == ComplexUnitType.Dip ? value * metrics.Density : value;
         }
     }
 }

@@ -71,20 +71,8 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Back goes to the page on screen first; only when no page takes it does the activity finish.</summary>
         public override void OnBackPressed()
         {
-            var main = Application.Current?.MainPage;
-            if (main != null)
-            {
-                var modals = main.Navigation.ModalStack;
-                if (modals.Count > 0)
-                {
-                    if (!modals[modals.Count - 1].SendBackButtonPressed())
-                        main.Navigation.PopModalAsync();
-                    return;
-                }
-                if (main.SendBackButtonPressed())
-                    return;
-            }
-            base.OnBackPressed();
+            if (Application.Current?.MainPage?.SendBackButtonPressed() != true)
+                base.OnBackPressed();
         }
     }
 

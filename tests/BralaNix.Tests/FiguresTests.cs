@@ -25,14 +25,6 @@ namespace BralaNix.Tests
             $"Sales\n${Math.Round(Sum(TestData.Sales, sites, 0, null, now)):N0}\nCars Washed\n{Cars(sites, 0, null, now)}\n" +
             $"This Hour {Cars(sites, 0, now)}\nLast Hour {Cars(sites, 0, now - 1)}\n";
 
-        static string LogIn(Phone phone, string user, string password)
-        {
-            phone.Type("username", user);
-            phone.Type("Type your organization code", TestData.Customer);
-            phone.Type("passwordtxt", password);
-            return phone.Tap("Log In");
-        }
-
         [Fact]
         public async Task HomeShowsTodaysFiguresAndOnlyTheUsersWidgetsAndReloads()
         {
@@ -49,7 +41,7 @@ namespace BralaNix.Tests
 
             // The one-site user has three widgets and the figures of that site.
             using var phone = Phone.Start(app.Server.BaseUrl);
-            screen = LogIn(phone, TestData.SiteUser, TestData.SiteUserPassword);
+            screen = TestApp.LogIn(phone, TestData.SiteUser, TestData.SiteUserPassword);
             Assert.Contains(Home(new[] { 2 }, Now + 1) + "Replication Status", screen);
             Assert.DoesNotContain("Labor", screen);
             Assert.DoesNotContain("Pace", screen);

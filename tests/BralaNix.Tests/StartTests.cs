@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using System.Threading.Tasks;
 using Android.Device;
-using BralaNix.Server;
 using Xunit;
 
 namespace BralaNix.Tests
@@ -38,32 +35,15 @@ namespace BralaNix.Tests
         [Fact]
         public async Task ASavedAccessTokenOpensTheHomePage()
         {
-            string data = Path.Combine(Path.GetTempPath(), "bralanix-start-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                await using var server = await ServerHost.StartAsync();
+            await using var app = await TestApp.StartAsync();
 
-                // A log-in saves the session's access token in the app's data folder.
-                using (var phone = Phone.Start(server.BaseUrl, data))
-                {
-                    phone.Type("username", "owner");
-                    phone.Type("Type your organization code", "quavavex");
-                    phone.Type("passwordtxt", "Quava#Owner1");
-                    Assert.StartsWith("== HomePage ==", phone.Tap("Log In"));
-                }
-                Assert.True(Phone.LoadProperties(data).ContainsKey("AccessToken"));
+            // A log-in saves the session's access token in the app's data folder.
+            Assert.StartsWith("== HomePage ==", app.LogIn());
+            Assert.True(Phone.LoadProperties(app.DataFolder).ContainsKey("AccessToken"));
 
-                using (var phone = Phone.Start(server.BaseUrl, data))
-                {
-                    string screen = phone.Screen();
-                    Assert.StartsWith("== HomePage ==", screen);
-                    Assert.Contains("All Locations", screen);
-                }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
-            }
+            string screen = app.Restart().Screen();
+            Assert.StartsWith("== HomePage ==", screen);
+            Assert.Contains("All Locations", screen);
         }
     }
 }

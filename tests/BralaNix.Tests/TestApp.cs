@@ -94,10 +94,16 @@ namespace BralaNix.Tests
 
         public string LogIn(string user = TestData.Owner, string password = TestData.OwnerPassword, string code = TestData.Customer)
         {
-            Phone.Type("username", user);
-            Phone.Type("Type your organization code", code);
-            Phone.Type("passwordtxt", password);
-            return Phone.Tap("Log In");
+            return LogIn(Phone, user, password, code);
+        }
+
+        /// <summary>Fills the log-in page of the phone and taps Log In.</summary>
+        public static string LogIn(Phone phone, string user, string password, string code = TestData.Customer)
+        {
+            phone.Type("username", user);
+            phone.Type("Type your organization code", code);
+            phone.Type("passwordtxt", password);
+            return phone.Tap("Log In");
         }
 
         public async ValueTask DisposeAsync()
