@@ -616,9 +616,10 @@ namespace Android.Device
 
         /// <summary>
         /// The element the target names: an x:Name on the screen, else the first element showing
-        /// that text (a label, one of its spans, a button, an image's source, a field's placeholder).
+        /// that text (a label, one of its spans, a button, an image's source, a field's placeholder),
+        /// the first that prefer holds for where several show it.
         /// </summary>
-        Found Find(string target, Func<Element, bool> also = null)
+        Found Find(string target, Func<Element, bool> also = null, Func<Found, bool> prefer = null)
         {
             var visible = TouchRoots().SelectMany(root => Walk(root, true)).ToList();
             var byName = visible.FirstOrDefault(e => e.StyleId == target || (also != null && also(e)));
@@ -626,17 +627,17 @@ namespace Android.Device
                 return new Found { Element = byName };
             foreach (var comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
             {
+                var matches = new List<Found>();
                 foreach (var element in visible)
                 {
-                    if (element is Label label && label.FormattedText != null)
-                    {
-                        var span = label.FormattedText.Spans.FirstOrDefault(s => string.Equals(s.Text?.Trim(), target, comparison));
-                        if (span != null)
-                            return new Found { Element = label, Span = span };
-                    }
-                    if (Texts(element).Any(t => string.Equals(t?.Trim(), target, comparison)))
-                        return new Found { Element = element };
+                    var span = (element as Label)?.FormattedText?.Spans.FirstOrDefault(s => string.Equals(s.Text?.Trim(), target, comparison));
+                    if (span != null)
+                        matches.Add(new Found { Element = element, Span = span });
+                    else if (Texts(element).Any(t => string.Equals(t?.Trim(), target, comparison)))
+                        matches.Add(new Found { Element = element });
                 }
+                if (matches.Count > 0)
+                    return matches.Where(f => prefer != null && prefer(f)).DefaultIfEmpty(matches[0]).First();
             }
             var hidden = Shown().Select(root => root.FindByName(target)).OfType<Element>().FirstOrDefault();
             if (hidden != null)
@@ -682,7 +683,15 @@ namespace Android.Device
             }
             if (openPicker != null)
                 throw new ArgumentException($"A date dialog is open: pick a date or go back.\n{Describe()}");
-            var found = Find(target);
+            var action = TouchAction(Find(target, prefer: f => TouchAction(f) != null));
+            return action == Ignored ? null : action;
+        }
+
+        static readonly Action Ignored = () => { };
+
+        /// <summary>What a touch on the found element does; Ignored on a disabled one, null if nothing takes it.</summary>
+        Action TouchAction(Found found)
+        {
             if (found.Span != null && found.Span.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 var label = (View)found.Element;
@@ -694,7 +703,7 @@ namespace Android.Device
             for (var element = found.Element; element != null; element = element.Parent)
             {
                 if (element is VisualElement visual && !visual.IsEnabled)
-                    return null;
+                    return Ignored;
                 switch (element)
                 {
                     case Button button:

@@ -1,8 +1,10 @@
 // Stand-in for the phone, on the command line: starts the app and prints its screen; each input
 // line is a touch (tap, type, date, back, yes, no, offline, online) and the screen is printed after
-// it; quit ends. BRALANIX_API sets App.BaseAddress, BRALANIX_DATA the app's data folder.
+// it, with each address the app opened in the browser; quit ends. BRALANIX_API sets
+// App.BaseAddress, BRALANIX_DATA the app's data folder.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Android.Device
 {
@@ -28,7 +30,10 @@ namespace Android.Device
                     Console.WriteLine();
                     try
                     {
+                        int opened = phone.OpenedUris().Count;
                         Console.WriteLine(phone.Execute(line));
+                        foreach (var uri in phone.OpenedUris().Skip(opened))
+                            Console.WriteLine($"(browser: {uri})");
                     }
                     catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
                     {
