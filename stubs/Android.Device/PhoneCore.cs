@@ -52,6 +52,7 @@ namespace Android.Device
         {
             Directory.CreateDirectory(dataFolder);
             ActivityThread.DataFolder = dataFolder;
+            SecureStorage.Folder = dataFolder;
             BralaNix.App.BaseAddress = apiBaseUrl;
             looper = Looper.PrepareMainLooper();
             looper.Idle += Frame;

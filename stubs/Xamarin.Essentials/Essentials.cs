@@ -1,8 +1,9 @@
 // Stand-in for the phone's side of Xamarin.Essentials (the served netstandard build throws on every
-// call the app makes): the network state that the device sets, and the app package's version read
-// from the head's manifest.
+// call the app makes): the network state that the device sets, the app package's version read
+// from the head's manifest, and the phone's secure storage.
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace Xamarin.Essentials
@@ -53,6 +54,38 @@ namespace Xamarin.Essentials
         static XElement Manifest()
         {
             return XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root;
+        }
+    }
+
+    /// <summary>
+    /// The phone's secure storage, which on a phone the keystore guards: here each value is a file
+    /// of its own in the device's data folder, apart from the app's properties. The device sets
+    /// Folder.
+    /// </summary>
+    public static class SecureStorage
+    {
+        public static string Folder { get; set; }
+
+        static string PathOf(string key) => Path.Combine(Folder, "SecureStorage", key);
+
+        public static Task<string> GetAsync(string key)
+        {
+            return Task.FromResult(File.Exists(PathOf(key)) ? File.ReadAllText(PathOf(key)) : null);
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(key)));
+            File.WriteAllText(PathOf(key), value);
+            return Task.CompletedTask;
+        }
+
+        public static bool Remove(string key)
+        {
+            bool stored = File.Exists(PathOf(key));
+            if (stored)
+                File.Delete(PathOf(key));
+            return stored;
         }
     }
 

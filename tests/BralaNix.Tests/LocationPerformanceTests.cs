@@ -65,6 +65,17 @@ namespace BralaNix.Tests
         }
 
         [Fact]
+        public async Task WithNoSitesTheAveragePercentagesAreZero()
+        {
+            var data = TestData.Build();
+            data.Customers[0].Locations.Clear();
+            data.Customers[0].Users.RemoveAt(1); // the one-site user, whose site is gone
+            await using var app = await OpenAsync(data);
+            string screen = app.Phone.Screen();
+            Assert.Contains("$0.00\n(image List_downArrow)\n0%\n", screen);
+        }
+
+        [Fact]
         public async Task TheFiltersReloadAgainstThePeriodAndTimeAndTheyStayOnReturning()
         {
             // Four weeks back each site sold fewer cars than a week back (site n: n cars an hour

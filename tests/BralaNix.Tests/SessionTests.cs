@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Android.Device;
 using Xunit;
@@ -21,6 +23,14 @@ namespace BralaNix.Tests
         [Fact]
         public async Task LogInOpensHomeWithTheUserNameElseShowsTheServersMessage()
         {
+            // A server that cannot be reached: its port is closed again at once.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closed = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using (var offServer = Phone.Start($"http://127.0.0.1:{closed}/api/"))
+                Assert.Contains("Unable to process your request.\n[OK]", TestApp.LogIn(offServer, TestData.Owner, TestData.OwnerPassword));
+
             await using var app = await TestApp.StartAsync();
             var phone = app.Phone;
 
@@ -48,6 +58,8 @@ namespace BralaNix.Tests
             app.LogIn();
             Home(app);
             LogOut(app.Phone);
+            // The password is kept in the phone's secure storage, not in the app's properties.
+            Assert.False(Phone.LoadProperties(app.DataFolder).ContainsKey("Password"));
 
             string screen = app.Restart().Screen();
             Assert.Contains("entry username: " + TestData.Owner, screen);
@@ -79,7 +91,7 @@ namespace BralaNix.Tests
             phone.Type("emailtxt", "owner@quavavex");
             Assert.Contains("Please enter valid email address\n[Try Again]", phone.Tap("btnCP"));
             phone.Tap("Try Again");
-            phone.Type("emailtxt", "owner@quavavex.com");
+            phone.Type("emailtxt", "owner+desk@quavavex.info");
             string details = phone.Tap("btnCP");
             Assert.StartsWith("== DetailsRestorePasswordPage ==", details);
             Assert.Contains("An email has been sent", details);

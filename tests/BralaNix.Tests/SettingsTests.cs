@@ -22,12 +22,11 @@ namespace BralaNix.Tests
             app.Phone.Tap("Visit our website");
             Assert.Equal(new[] { "http://www.brightline.example/" }, app.Phone.OpenedUris());
 
-            // Both pages show the head's assets/terms.html.
-            const string terms = "BralaNix Terms and Conditions\nBralaNix shows the owner of car-wash sites";
+            // The pages show the head's assets/terms.html and assets/privacy.html.
             app.Phone.Back();
-            Assert.Contains(terms, app.Phone.Tap("Terms and Conditions"));
+            Assert.Contains("BralaNix Terms and Conditions\nBralaNix shows the owner of car-wash sites", app.Phone.Tap("Terms and Conditions"));
             app.Phone.Back();
-            Assert.Contains(terms, app.Phone.Tap("Privacy Policy"));
+            Assert.Contains("BralaNix Privacy Policy\nBralaNix reads your sites' figures", app.Phone.Tap("Privacy Policy"));
             Assert.StartsWith("== MenuPage ==", app.Phone.Back());
         }
 
@@ -50,6 +49,10 @@ namespace BralaNix.Tests
             Assert.StartsWith("== ChangePasswordPage ==", app.Phone.Tap("OK"));
 
             app.Phone.Type("repasswordtxt", "New#Pass1");
+            app.Phone.Offline();
+            Assert.Contains("Internet not available\n[OK]", app.Phone.Tap("btnCP"));
+            Assert.StartsWith("== ChangePasswordPage ==", app.Phone.Tap("OK"));
+            app.Phone.Online();
             screen = app.Phone.Tap("btnCP");
             Assert.StartsWith("== popup UserDialogsPopUpPage ==", screen);
             Assert.Contains("Your password has been changed successfully!", screen);

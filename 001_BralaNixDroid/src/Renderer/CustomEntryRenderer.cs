@@ -37,7 +37,7 @@ namespace BralaNix.Droid.Renderer
             {
                 var customControl = (CustomEntry)Element;
 
-                Control.SetPadding((int)DpToPixels(Context, Convert.ToSingle(0)), Control.PaddingLeft, (int)DpToPixels(Context, Convert.ToSingle(12)), Control.PaddingRight);
+                Control.SetPadding((int)DpToPixels(Context, Convert.ToSingle(0)), Control.PaddingTop, (int)DpToPixels(Context, Convert.ToSingle(12)), Control.PaddingBottom);
 
                 //Curved corners
                 if (customControl.IsCurvedCornersEnabled)

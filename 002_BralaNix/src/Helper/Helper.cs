@@ -37,7 +37,8 @@ namespace BralaNix.Helper
         }
 
         /// <summary>
-        /// The domain must end in one or more dot-separated parts of 2 or 3 word characters. A null
+        /// The domain must end in one or more dot-separated parts of 2 or more word characters, and
+        /// the name before the @ may hold a plus sign. A null
         /// email throws inside the try and returns false.
         /// </summary>
         public static bool CheckEmailFormat(string email)
@@ -45,7 +46,7 @@ namespace BralaNix.Helper
 
             try
             {
-                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
                 var match = regex.Match(email);
                 return match.Success;
             }

@@ -10,18 +10,20 @@ using BralaNix.Models.RestResponse;
 namespace BralaNix.Services
 {
     /// <summary>
-    /// Static HTTP helpers shared by the whole app. Every call reuses or creates the one static
-    /// Client, then disposes and clears it before returning. If anything throws, the caller gets a
-    /// default RestResponse with status_code 0 and a null body.
+    /// Static HTTP helpers shared by the whole app. Every call creates a Client of its own, then
+    /// disposes it before returning, so calls running at once never share one. If anything throws,
+    /// the caller gets a default RestResponse with status_code 0 and a null body.
     /// </summary>
     public class WebServices
     {
+        // Each call declares a Client of its own, which hides this field.
         public static HttpClient Client;
         public static string encoding = "application/json";
         public static string urlencoded = "application/x-www-form-urlencoded";
         public static async Task<RestResponse> PostData(object body, string methodUrl)
         {
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 string json = " ";
@@ -46,7 +48,7 @@ namespace BralaNix.Services
                 TimeSpan _offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
                 request.Content = new StringContent(json, Encoding.UTF8, "application/json");
                 HttpResponseMessage response = null;
-                // The Accept header goes on the shared client, while the identity headers below go
+                // The Accept header goes on the call's client, while the identity headers below go
                 // on this request only.
                 Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 // The customer, location and token headers come from App at send time, so they
@@ -55,10 +57,7 @@ namespace BralaNix.Services
                 request.Headers.Add("X-Location-Id", App.LocationId);
                 request.Headers.Add("X-Authentication-Token", App.AccessToken);
                 request.Headers.Add("utcOffset", _offset.TotalMinutes.ToString());
-                Client.SendAsync(request).ContinueWith(taskwithmsg =>
-                {
-                    response = taskwithmsg.Result;
-                }).Wait();
+                response = await Client.SendAsync(request);
 
                 // content_length below is the character count of the decoded string, not the byte
                 // length on the wire.
@@ -81,8 +80,8 @@ namespace BralaNix.Services
             catch (Exception)
             {
             }
-            // The client is disposed and set to null after every call, so the next call always
-            // starts with a fresh HttpClient.
+            // The call's own client is disposed, so the next call always starts with a fresh
+            // HttpClient.
             Client.Dispose();
             Client = null;
             return resp;
@@ -92,6 +91,7 @@ namespace BralaNix.Services
         {
 
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 string URL = string.Empty;
@@ -138,12 +138,13 @@ namespace BralaNix.Services
         {
 
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 string URL = string.Empty;
                 URL = App.BaseAddress + methodUrl;
-                // This method always replaces the client, so its default headers start empty and
-                // are not added on top of headers left from an earlier call.
+                // The call's client is new, so its default headers start empty and are not added on
+                // top of headers left from an earlier call.
                 if (Client != null)
                 {
                     Client.Dispose();
@@ -190,6 +191,7 @@ namespace BralaNix.Services
         {
 
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 if (Client == null)
@@ -236,6 +238,7 @@ namespace BralaNix.Services
         public static async Task<RestResponse> PostDataWithurlencoded(string body, string methodUrl)
         {
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 string json = " ";
@@ -259,15 +262,12 @@ namespace BralaNix.Services
                 // not used.
                 request.Content = new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded");
                 HttpResponseMessage response = null;
-                Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
+                Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 request.Headers.Add("X-Customer-Code", App.CustomerCode);
                 request.Headers.Add("X-Location-Id", App.LocationId);
                 request.Headers.Add("X-Authentication-Token", App.AccessToken);
                 request.Headers.Add("utcOffset", _offset.TotalMinutes.ToString());
-                Client.SendAsync(request).ContinueWith(taskwithmsg =>
-                {
-                    response = taskwithmsg.Result;
-                }).Wait();
+                response = await Client.SendAsync(request);
 
                 var result = await response.Content.ReadAsStringAsync();
                 if (!string.IsNullOrEmpty(result))
@@ -300,6 +300,7 @@ namespace BralaNix.Services
         {
 
             var resp = new RestResponse();
+            HttpClient Client = null;
             try
             {
                 string URL = string.Empty;

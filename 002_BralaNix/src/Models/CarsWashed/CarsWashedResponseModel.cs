@@ -12,13 +12,13 @@ namespace BralaNix.Models.CarsWashed
         {
             get
             {
-                // Convert.ToInt32 turns a null totalSales into 0, but the returned text uses the
-                // raw value. For example, 12.5 gives "Sales: $ 12.5" and null gives "Sales: $ ".
+                // Convert.ToInt32 turns a null totalSales into 0 and rounds to a whole number. For
+                // example, 1234.4 gives "Sales: $ 1,234" and null gives "Sales: $ 0".
                 int number = Convert.ToInt32(totalSales);
 
-                string.Format("{0:N0}", number);
+                string text = string.Format("{0:N0}", number);
 
-                return "Sales: $ " + totalSales.ToString();
+                return "Sales: $ " + text;
             }
         }
     }

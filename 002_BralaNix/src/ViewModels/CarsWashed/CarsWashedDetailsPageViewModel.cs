@@ -273,6 +273,8 @@ namespace BralaNix.ViewModels.CarsWashed
             }
             catch (Exception ex)
             {
+                UserDialogsPopUpPage userDialogsPopUpPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(userDialogsPopUpPage);
                 return;
             }
             finally

@@ -314,15 +314,11 @@ namespace BralaNix.ViewModels.CarsWashed
                             }
                             else
                             {
-                                // ChartData is always empty on this branch, so the previous chart
-                                // stays visible while TotalCars drops to "0".
-                                if (ChartData.Count > 0)
-                                {
-                                    var chart = new BarChart() { Entries = ChartData, LabelOrientation = Orientation.Horizontal, ValueLabelOrientation = Orientation.Horizontal, LabelTextSize = 20f,
-                                    LabelColor=SKColor.Parse("#666666"),MaxValue=400,MinValue=0};
-                                    barChart = chart;
-
-                                }
+                                // ChartData is always empty on this branch, so the chart is
+                                // replaced with an empty one while TotalCars drops to "0".
+                                var chart = new BarChart() { Entries = ChartData, LabelOrientation = Orientation.Horizontal, ValueLabelOrientation = Orientation.Horizontal, LabelTextSize = 20f,
+                                LabelColor=SKColor.Parse("#666666"),MaxValue=400,MinValue=0};
+                                barChart = chart;
                                 TotalCars = ChartDataList.Select(s => s.value).ToList().Sum().ToString("N0");
                             }
                         }

@@ -136,6 +136,7 @@ namespace BralaNix.ViewModels.ChangePassword
                 {
                     UserDialogsPopUpPage noIntenetPopUpPage = new UserDialogsPopUpPage("Notification_Icon", " Internet not available", "OK");
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(noIntenetPopUpPage);
+                    return;
                 }
 
                 if (string.IsNullOrEmpty(UserName))

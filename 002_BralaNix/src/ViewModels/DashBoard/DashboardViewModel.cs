@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -525,9 +526,10 @@ namespace BralaNix.ViewModels.DashBoard
 
                 // The end bound is the start plus one day minus one second, so the window is
                 // inclusive on both ends. For example, 05:00:00 to 04:59:59 the next day. Both
-                // bounds use a 24-hour "yyyy-MM-dd HH:mm:ss" format, and dateRange goes out as
+                // bounds use a 24-hour "yyyy-MM-dd HH:mm:ss" format in the invariant culture, so
+                // any device calendar gives the same text, and dateRange goes out as
                 // dateRangeType.
-                var response = await WebServices.GetLocationData(String.Format("Locations/GetLocationSummaryData?StartDate={0}&EndDate={1}&dateRangeType={2}&isThisHour={3}", sdate.ToString("yyyy-MM-dd HH:mm:ss"), sdate.AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), dateRange, isThisHour));
+                var response = await WebServices.GetLocationData(String.Format("Locations/GetLocationSummaryData?StartDate={0}&EndDate={1}&dateRangeType={2}&isThisHour={3}", sdate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), sdate.AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), dateRange, isThisHour));
 
                 if (response != null)
                 {
@@ -573,8 +575,8 @@ namespace BralaNix.ViewModels.DashBoard
                                 var totalSalesPer = SalesList.ToList().Sum(s => s.salesPercentage);
                                 // This is a plain average of the per-location percentages, not
                                 // weighted by sales. For example, locations at 10% and 20% give
-                                // 15% however different their sales are.
-                                TotalSalesPer = Math.Round(totalSalesPer / _SalesCarsList.locationSales.Count, 2).ToString() + "%";
+                                // 15% however different their sales are. No locations give 0%.
+                                TotalSalesPer = Math.Round(totalSalesPer / Math.Max(1, _SalesCarsList.locationSales.Count), 2).ToString() + "%";
 
                                 var totalSalesDiff = SalesList.ToList().Sum(s => s.salesDiff);
                                 TotalSalesDiff = "$" + Math.Round(totalSalesDiff, 2).ToString("N2");
@@ -607,7 +609,7 @@ namespace BralaNix.ViewModels.DashBoard
                                 var totalCarCountPer = CarsList.ToList().Sum(s => s.carcountPercentage);
                                 // This is an unweighted average of the per-location car
                                 // percentages, the same rule as for sales.
-                                TotalCarCountPer = Math.Round(totalCarCountPer / _SalesCarsList.locationCars.Count, 2).ToString() + "%";
+                                TotalCarCountPer = Math.Round(totalCarCountPer / Math.Max(1, _SalesCarsList.locationCars.Count), 2).ToString() + "%";
 
                                 var totalCarCountDiff = CarsList.ToList().Sum(s => Convert.ToDouble(s.carcountDiff));
                                 TotalCarCountDiff = totalCarCountDiff.ToString("N2");
@@ -634,13 +636,14 @@ namespace BralaNix.ViewModels.DashBoard
                 }
                 else
                 {
-                    var dialog = new UserDialogsPopUpPage("Notification_Icon", response.ErrorMessage, "OK");
+                    var dialog = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(dialog, true);
                 }
             }
             catch (Exception e)
             {
-
+                var dialog = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(dialog, true);
             }
             finally
             {

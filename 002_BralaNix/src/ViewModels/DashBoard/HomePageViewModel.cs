@@ -240,6 +240,8 @@ namespace BralaNix.ViewModels.DashBoard
             }
             catch (Exception)
             {
+                var _APIException = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(_APIException, true);
                 return;
             }
             finally

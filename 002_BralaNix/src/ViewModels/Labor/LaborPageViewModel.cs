@@ -302,15 +302,15 @@ namespace BralaNix.ViewModels.Labor
                             foreach (var item in ItemList)
                             {
                                 // The divisor turns toPace into a fraction. With a decimal point
-                                // it is the number of digits before the point: 7.5 gives 1, so
-                                // 7.5/1; 12.5 gives 2, so 12.5/2 = 6.25.
+                                // it is ten to the number of digits before the point: 7.5 gives
+                                // 10, so 0.75; 72.5 gives 100, so 0.725.
                                 int devidedValue = 10;
                                 if (item.toPace.ToString().Contains("."))
                                 {
                                     string[] ArraytoString = item.toPace.ToString().Split('.');
                                     if (ArraytoString.Length > 0)
                                     {
-                                        devidedValue = ArraytoString[0].ToString().Length;
+                                        devidedValue = (int)Math.Pow(10, ArraytoString[0].ToString().Length);
                                     }
                                 }
                                 else
@@ -382,6 +382,8 @@ namespace BralaNix.ViewModels.Labor
             catch (Exception)
             {
                 IsBusy = false;
+                var _APIException = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(_APIException, true);
             }
             finally
             {

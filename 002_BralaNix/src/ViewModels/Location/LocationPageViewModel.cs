@@ -273,6 +273,8 @@ namespace BralaNix.ViewModels.Location
             }
             catch (Exception ex)
             {
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "Try Again");
+                await PopupNavigation.Instance.PushAsync(popupPage);
                 return;
             }
             finally

@@ -159,14 +159,14 @@ namespace BralaNix.ViewModels.LogIn
                             if (RememberMe)
                             {
                                 Application.Current.Properties["UserID"] = userName;
-                                Application.Current.Properties["Password"] = Password;
+                                await Xamarin.Essentials.SecureStorage.SetAsync("Password", Password);
                                 Application.Current.Properties["callingApplication"] = callingApplication;
                                 Application.Current.Properties["RememberMe"] = RememberMe;
                             }
                             else
                             {
                                 Application.Current.Properties.Remove("UserID");
-                                Application.Current.Properties.Remove("Password");
+                                Xamarin.Essentials.SecureStorage.Remove("Password");
                                 Application.Current.Properties.Remove("callingApplication");
                                 Application.Current.Properties.Remove("RememberMe");
                             }
@@ -214,6 +214,8 @@ namespace BralaNix.ViewModels.LogIn
             }
             catch (Exception ex)
             {
+                var errorPopupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(errorPopupPage);
                 return;
             }
             finally

@@ -79,7 +79,7 @@ namespace BralaNix.ViewModels.LogIn
                 IsTap = true;
 
                 string email = Email;
-                Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                Regex regex = new Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
                 Match match = regex.Match(email);
 
                 if (!App.IsConnected)

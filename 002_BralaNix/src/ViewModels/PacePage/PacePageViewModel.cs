@@ -150,6 +150,8 @@ namespace BralaNix.ViewModels.PacePage
             }
             catch(Exception ex)
             {
+                UserDialogsPopUpPage page = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(page);
                 return;
             }
             finally

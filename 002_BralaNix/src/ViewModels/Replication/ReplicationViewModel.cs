@@ -139,6 +139,8 @@ namespace BralaNix.ViewModels.Replication
                 }
             catch (Exception ex)
             {
+                UserDialogsPopUpPage page = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(page);
                 return;
             }
             finally

@@ -62,7 +62,8 @@ namespace BralaNix.Views.CarsWashed
             }
             catch (Exception)
             {
-
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(popupPage);
             }
         }
 

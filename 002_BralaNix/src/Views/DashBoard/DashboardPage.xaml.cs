@@ -244,8 +244,8 @@ namespace BralaNix.Views.DashBoard
                 }
                 vm.IsTap = false;
 
-                // On appearing, the data flags are based on the sales list only.
-                if (vm.SalesList.Count == 0)
+                // On appearing, the data flags follow the list of the tab being shown.
+                if ((currentTap == 2 ? vm.CarsList.Count : vm.SalesList.Count) == 0)
                 {
                     vm.IsNoData = true;
                     vm.IsData = false;
@@ -259,6 +259,8 @@ namespace BralaNix.Views.DashBoard
             }
             catch (Exception)
             {
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(popupPage);
             }
         }
 

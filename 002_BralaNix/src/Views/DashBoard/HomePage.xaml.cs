@@ -89,7 +89,8 @@ namespace BralaNix.Views.DashBoard
             }
             catch (Exception ex)
             {
-
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(popupPage);
             }
         }
 
@@ -129,7 +130,7 @@ namespace BralaNix.Views.DashBoard
                 {
                     if (page.GetType() == typeof(LogIn.LogInPage))
                     {
-                        Navigation.NavigationStack.ToList().Remove(page);
+                        Navigation.RemovePage(page);
                         break;
                     }
                 }

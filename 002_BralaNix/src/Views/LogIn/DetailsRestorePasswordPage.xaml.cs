@@ -18,7 +18,7 @@ namespace BralaNix.Views.LogIn
             InitializeComponent();
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         {
             if (IsTap)
                 return;
@@ -26,7 +26,7 @@ namespace BralaNix.Views.LogIn
             IsTap = true;
 
             // Continue drops every pushed page and returns to the navigation root.
-            Navigation.PopToRootAsync();
+            await Navigation.PopToRootAsync();
 
             IsTap = false;
         }

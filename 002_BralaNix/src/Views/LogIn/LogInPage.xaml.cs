@@ -33,22 +33,20 @@ namespace BralaNix.Views.LogIn
             }
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
 
             // Only the presence of the RememberMe key is tested, not its value; stored fields are
-            // read as string and become null if another type was saved.
+            // read as string and become null if another type was saved. The password is kept in
+            // the phone's secure storage, not in the properties.
             if (Application.Current.Properties.ContainsKey("RememberMe"))
             {
                 if (Application.Current.Properties.ContainsKey("UserID"))
                 {
                     m_ViewModel.userName = Application.Current.Properties["UserID"] as string;
                 }
-                if (Application.Current.Properties.ContainsKey("Password"))
-                {
-                    m_ViewModel.Password = Application.Current.Properties["Password"] as string;
-                }
+                m_ViewModel.Password = await Xamarin.Essentials.SecureStorage.GetAsync("Password");
                 if (Application.Current.Properties.ContainsKey("callingApplication"))
                 {
                     m_ViewModel.callingApplication = Application.Current.Properties["callingApplication"] as string;

@@ -20,9 +20,9 @@ namespace BralaNix.Views.MenuDetails
         {
             base.OnAppearing();
 
-            // The page loads terms.html from the folder path returned by IWebViewService, and
+            // The page loads privacy.html from the folder path returned by IWebViewService, and
             // reloads it each time the page appears.
-            string filePath = System.IO.Path.Combine(DependencyService.Get<IWebViewService>().Get(), "terms.html");
+            string filePath = System.IO.Path.Combine(DependencyService.Get<IWebViewService>().Get(), "privacy.html");
             browser.Source = new UrlWebViewSource { Url = filePath};
         }
         private void browser_Navigating(object sender, WebNavigatingEventArgs e)

@@ -2,6 +2,8 @@ using System;
 using System.Threading.Tasks;
 using BralaNix.Helper;
 using BralaNix.ViewModels.Replication;
+using BralaNix.Views.PopUp;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -41,7 +43,8 @@ namespace BralaNix.Views.ReplicationStatus
             }
             catch (Exception ex)
             {
-
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(popupPage);
             }
          
            

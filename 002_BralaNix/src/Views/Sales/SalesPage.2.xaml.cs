@@ -52,20 +52,21 @@ namespace BralaNix.Views.Sales
 
             if (salesPageViewModel != null)
             {
-                // Only the view model's text is updated, as yyyy-MM-dd; the chart is not reloaded
+                // Only the view model's text is updated, as MM-dd-yyyy; the chart is not reloaded
                 // until the page appears again or reset is used.
-                salesPageViewModel.fromDate = selectedDate.ToString("yyyy-MM-dd");
+                salesPageViewModel.fromDate = selectedDate.ToString("MM-dd-yyyy");
             }
         }
         void ToDatepicker_DateSelected(System.Object sender, Xamarin.Forms.DateChangedEventArgs e)
         {
-            // The To date must be at least seven days after From, and no later than today.
-            ToDatepicker.MinimumDate = FromDatepicker.Date.AddDays(7);
+            // The To date must be at least seven days after From, and no later than today; a From
+            // date within the last week allows today only.
+            ToDatepicker.MinimumDate = FromDatepicker.Date.AddDays(7) < DateTime.Today ? FromDatepicker.Date.AddDays(7) : DateTime.Today;
             ToDatepicker.MaximumDate = DateTime.Today;
             var selectedDate = ToDatepicker.Date;
             if (salesPageViewModel != null)
             {
-                salesPageViewModel.toDate = selectedDate.ToString("yyyy-MM-dd");
+                salesPageViewModel.toDate = selectedDate.ToString("MM-dd-yyyy");
             }
         }
     }

@@ -99,6 +99,8 @@ namespace BralaNix.Views.Sales
             }
             catch (Exception ex)
             {
+                var popupPage = new UserDialogsPopUpPage("Notification_Icon", "Unable to process your request.", "OK");
+                await PopupNavigation.Instance.PushAsync(popupPage);
             }
         }
 
