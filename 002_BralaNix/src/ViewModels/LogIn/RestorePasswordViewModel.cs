@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using BralaNix.Services;
 using BralaNix.Views.PopUp;
@@ -79,8 +78,7 @@ namespace BralaNix.ViewModels.LogIn
                 IsTap = true;
 
                 string email = Email;
-                Regex regex = new Regex(@"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$");
-                Match match = regex.Match(email);
+                bool validEmail = Helper.Helper.CheckEmailFormat(email);
 
                 if (!App.IsConnected)
                 {
@@ -108,7 +106,7 @@ namespace BralaNix.ViewModels.LogIn
 
                 if (!string.IsNullOrEmpty(Email))
                 {
-                    if (match.Success)
+                    if (validEmail)
                     {
                         IsRestorePwd = true;
                         await _navigationService.NavigateAsync("DetailsRestorePasswordPage", true);
